@@ -30,7 +30,7 @@ typedef unsigned char B; typedef unsigned short W; typedef unsigned int U;
 typedef struct { B m, t; W in, out, epr; } Row;
 typedef struct { B m, a, n; W c, i; B v[VAL]; } Attr;
 static const B bus[][4] = { { 1, 1, 4, 4 }, { 2, 3, 2, 2 }, { 5, 1, 8, 8 }, { 9, 4, 1, 1 } }; /* MAC, type, in, out */
-#define NBUS 4
+#define NBUS (int)(sizeof bus / sizeof *bus)
 static Row rows[ROWS]; static int nrows;
 static Attr attrs[ATTRS]; static int nattrs;
 static int active, mmac, baud, searched;
@@ -70,7 +70,7 @@ F(SetMasterMACID)(B s, B m) { CK; if (m > 63) return E_RANGE; mmac = m; return 0
 F(GetBaudRate)(B s) { CK; return baud; }
 F(SetBaudRate)(B s, B b) { CK; if (b > 2) return E_RANGE; baud = b; return 0; }
 F(GetMasterStatus)(B s) { CK; for (int i = 0; i < 64; i++) if (run[i]) return RUNNING; return IDLE; }
-F(GetSlaveStatus)(B s, B m) { CK; if (row(m, 0) < 0) return E_NODEV; return run[m] ? RUNNING : IDLE; }
+F(GetSlaveStatus)(B s, B m) { CK; return row(m, 0) < 0 ? E_NODEV : run[m] ? RUNNING : IDLE; }
 F(StartDevice)(B s, B m) { CK; if (row(m, 0) < 0) return E_NODEV; if (!onbus(m)) return E_ABSENT; run[m] = 1; return 0; }
 F(StopDevice)(B s, B m) { CK; if (row(m, 0) < 0) return E_NODEV; run[m] = 0; return 0; }
 F(StartAllDevice)(B s) { CK; U e = 0; for (int i = 0; i < nrows; i++) if (!rows[i].t && I8124_StartDevice(s, rows[i].m)) e = E_START; return e; }
@@ -105,7 +105,7 @@ static U ex(B s, B m, B svc, W c, W i, B a, int n, const B *v) {
 }
 F(SendExplicitMSG_W)(B s, B m, B svc, W c, W i, W n, B *d) { return ex(s, m, svc, c, i, n ? d[0] : 0, n - 1, d + 1); }
 F(SendExplicitMSG)(B s, B m, B svc, B c, B i, W n, B *d) { return I8124_SendExplicitMSG_W(s, m, svc, c, i, n, d); }
-F(IsExplicitMSGRespOK)(B s, B m) { CK; if (row(m, 0) < 0) return E_NODEV; return ok[m] ? 0 : E_RESP; }
+F(IsExplicitMSGRespOK)(B s, B m) { CK; return row(m, 0) < 0 ? E_NODEV : ok[m] ? 0 : E_RESP; }
 F(GetExplicitMSGRespValue)(B s, B m, W *n, B *d) { CK; if (row(m, 0) < 0) return E_NODEV; *n = rlen[m]; memcpy(d, resp[m], rlen[m]); return 0; }
 F(GetAttributeW)(B s, B m, W c, W i, B a) { return ex(s, m, 0x0E, c, i, a, 0, 0); }
 F(GetAttribute)(B s, B m, B c, B i, B a) { return ex(s, m, 0x0E, c, i, a, 0, 0); }
